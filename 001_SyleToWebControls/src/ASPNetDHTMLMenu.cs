@@ -802,7 +802,7 @@ namespace SyleTo.WebControls
 				// HTML.
 				returnVal = System.Text.RegularExpressions.Regex.Replace(returnVal,@"<\?xml[^>]*>","");}
 				
-			catch {myMessagesHeap.Add("1008");}
+			catch {myMessagesHeap.Add("ER:1008");}
 			return returnVal;
 		}
 		

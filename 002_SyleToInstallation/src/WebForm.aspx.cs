@@ -276,7 +276,7 @@ namespace SyleTo.Installation
 						break;
 					case "menu_exmpl_vertical_right":
 						myMenu.Orientation = ASPNetDHTMLMenu.OrientationValues.Vertical;
-						myMenu.ExpandDirection = ASPNetDHTMLMenu.ExpandDirectionValues.Right;
+						myMenu.ExpandDirection = ASPNetDHTMLMenu.ExpandDirectionValues.RightToLeft;
 						inc_MainData.Text = ReadFromTextFile(HttpContext.Current.Request.MapPath("./Includes/" + strLM + "_" + L + ".htm")).Replace("$Example$", myMenu.Render());
 						break;
 					case "menu_exmpl_absolute":
