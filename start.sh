@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Serves the demo site at http://127.0.0.1:PORT/WebForm.aspx until stopped, through nginx and
 # Mono's FastCGI server. Usage: ./start.sh [PORT] [SITE_FOLDER]
-# (defaults: 8080 and the 002_SyleToInstallation folder beside this script, built first).
+# (defaults: 8080 and the 002_SyleToInstallation folder beside this script; build it first).
 set -eu
 here="$(cd "$(dirname "$0")" && pwd)"
 port="${1:-8080}"

@@ -27,8 +27,8 @@ public class MenuTests(SiteFixture site)
     {
         var page = site.PageWith("MenuStructures/Std_Txt_Icn.xml", FourSubmenus, "?MD=Menu_Exmpl_Icons");
         Assert.Equal(3, Regex.Matches(page, "class=\"a826ESubDiv\"").Count);
-        Assert.Matches(">Three<span class=\"a826EArrow\"", page);
-        Assert.Matches(">Four</td>", page);
+        Assert.Contains(">Three<span class=\"a826EArrow\"", page);
+        Assert.Contains(">Four</td>", page);
         Assert.DoesNotContain(">4a<", page);
     }
 

@@ -29,8 +29,6 @@ public sealed class SiteFixture : IDisposable
         http.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
         host = Process.Start(new ProcessStartInfo("bash", new[] { Path.Combine(root, "start.sh"), port.ToString(), Site })
             { RedirectStandardOutput = true, RedirectStandardError = true })!;
-        host.OutputDataReceived += (_, _) => { };
-        host.ErrorDataReceived += (_, _) => { };
         host.BeginOutputReadLine();
         host.BeginErrorReadLine();
 
