@@ -37,10 +37,20 @@ public class MenuTests(SiteFixture site)
     [InlineData("MenuStructures/Std_Txt_Icn.xml", "<menu><item title=\"x\"></menu>", "Menu_Exmpl_Icons", "ER:0001")]
     [InlineData("Styles/Images.CSS", null, "Menu_Exmpl_Images", "ER:0005")]
     [InlineData("Images/MyArrow.gif", null, "Menu_Exmpl_Arrow", "ER:0008")]
+    [InlineData("Images/MyArrow.gif", "not an image", "Menu_Exmpl_Arrow", "ER:0008")]
     public void BrokenFileGivesMessageTableInPlaceOfMenu(string file, string? text, string md, string code)
     {
         var page = site.PageWith(file, text, "?MD=" + md);
         Assert.Contains("<b>" + code + "</b>", page);
         Assert.DoesNotContain("class=\"a826EMainDiv\"", page);
+        Assert.False(site.IsOpen(file));
+    }
+
+    [Fact]
+    public void StyleSheetThatStartsWithAClassHasItPrefixed()
+    {
+        var page = site.PageWith("Styles/Images.CSS", ".Table {background-color:white;}\r\n.Item {padding:0px;}", "?MD=Menu_Exmpl_Images");
+        Assert.Contains(".a826ETable {", page);
+        Assert.Contains(".a826EItem {", page);
     }
 }

@@ -66,6 +66,16 @@ public sealed class SiteFixture : IDisposable
         finally { File.WriteAllBytes(path, saved); }
     }
 
+    /// <summary>Whether a process on this machine holds the given file of the site open.</summary>
+    public bool IsOpen(string file)
+    {
+        var path = Path.Combine(Site, file);
+        foreach (var process in Directory.GetDirectories("/proc").Where(dir => char.IsDigit(Path.GetFileName(dir)[0])))
+            try { if (Directory.GetFiles(process + "/fd").Any(fd => new FileInfo(fd).LinkTarget == path)) return true; }
+            catch (IOException) { }
+        return false;
+    }
+
     static void Copy(string from, string to)
     {
         Directory.CreateDirectory(to);

@@ -253,9 +253,11 @@ namespace SyleTo.WebControls
 		public Color ShadowColor
 		{get {return _ShadowColor;}
 		 set {_ShadowColor=value;
+			  // Color.Empty stays empty, so that no shadow is drawn.
+			  if (_ShadowColor.IsEmpty) {return;}
 			  try{
 					// Round-trips through a Win32 colour to drop alpha and named-colour identity.
-					// Color.Empty and other failures keep the assigned value.
+					// Failures keep the assigned value.
 					int tmp=System.Drawing.ColorTranslator.ToWin32(_ShadowColor);
 					_ShadowColor=System.Drawing.ColorTranslator.FromWin32(tmp);
 				 }
@@ -534,8 +536,8 @@ namespace SyleTo.WebControls
 
 		/// <summary>
 		/// Removes comments, collapses blank lines and leading spaces, and prefixes every class
-		/// selector that starts a line with MenuID. Example: ".item" with MenuID "a1" becomes
-		/// ".a1item". Selectors not at the start of a line are left alone.
+		/// selector that starts a line or the text with MenuID. Example: ".item" with MenuID "a1"
+		/// becomes ".a1item". Selectors not at the start of a line are left alone.
 		/// </summary>
 		private void PrefixStyleClasses(ref string style)
 		{
@@ -550,8 +552,8 @@ namespace SyleTo.WebControls
 			pattern = @"(\r\n[ ]*)";
 			s = System.Text.RegularExpressions.Regex.Replace(s, pattern, "\r\n");
 			
-			pattern = @"\r\n\.";
-			s = System.Text.RegularExpressions.Regex.Replace(s, pattern, "\r\n."+MenuID);
+			pattern = @"(?<=^|\r\n)\.";
+			s = System.Text.RegularExpressions.Regex.Replace(s, pattern, "."+MenuID);
 			style = s;
 		}
 		
@@ -1011,9 +1013,13 @@ namespace SyleTo.WebControls
 			string returnVal=this.ID;
 			if ((this.ID==null)||(this.ID==""))
 				{
-					// Without an ID the prefix is "a" plus a counter on this instance. Two
-					// instances without IDs both produce "a1".
+					// Without an ID the prefix is "a" plus a counter kept for the request, so
+					// menus without IDs on one page get "a1", "a2" and so on.
+					if (System.Web.HttpContext.Current!=null)
+						{MenuIDidx=Convert.ToUInt32(System.Web.HttpContext.Current.Items["SyleTo.MenuIDidx"]);}
 					MenuIDidx++;
+					if (System.Web.HttpContext.Current!=null)
+						{System.Web.HttpContext.Current.Items["SyleTo.MenuIDidx"]=MenuIDidx;}
 					MenuID = "a" + MenuIDidx;
 				}
 			else
@@ -1064,6 +1070,7 @@ namespace SyleTo.WebControls
 					 myStream=myWebRequest.GetResponse().GetResponseStream();
 					 StreamReader sr=new StreamReader(myStream);
 					 returnVal=sr.ReadToEnd();
+					 sr.Close();
 					 return returnVal;
 					}
 			
@@ -1082,7 +1089,7 @@ namespace SyleTo.WebControls
 						{
 							myWebRequest=(HttpWebRequest)WebRequest.Create(location);
 							myWebRequest.Timeout=URLOperationsTimeout;
-							myWebRequest.GetResponse();
+							myWebRequest.GetResponse().Close();
 							returnVal=true;
 						}
 					catch
@@ -1166,6 +1173,9 @@ namespace SyleTo.WebControls
 				System.Drawing.Image img=null;
 				WebRequest httpWebRequest;
 				Stream inStream=null;
+				// The stream and the image are released however the read ends.
+				try
+				{
 				if (imageURL.ToLower().IndexOf("http://")==0) 
 						{
 						 httpWebRequest=WebRequest.Create(imageURL);
@@ -1188,6 +1198,12 @@ namespace SyleTo.WebControls
 					{_ArrowWidth = 16;
 					 _ArrowHeight = 16;
 					}
+				}
+				finally
+				{
+				 if (img!=null) {img.Dispose();}
+				 if (inStream!=null) {inStream.Close();}
+				}
 		}
 
 		/// <summary>
