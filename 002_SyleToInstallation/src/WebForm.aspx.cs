@@ -65,7 +65,8 @@ namespace SyleTo.Installation
 
 		private void My_Page_Load()
 		{
-			// Any exception leaves the page partly filled and shows no error.
+			// Response.Redirect ends the request with a ThreadAbortException. Any other exception
+			// goes on to the host, which shows its error page.
 			try
 			{
 				// One menu object serves the top, left and example menus, so each Render uses
@@ -125,7 +126,7 @@ namespace SyleTo.Installation
 
 				XmlDocument LeftMenuDocument = new XmlDocument();
 				// If the file is missing, ReadFromTextFile returns "", LoadXml throws, and the
-				// catch below skips the rest of the page.
+				// host shows its error page.
 				LeftMenuDocument.LoadXml(ReadFromTextFile(HttpContext.Current.Request.MapPath(MenuStructuresFolder + "Menu_Main_e.xml")));
 				myMenu.StructureXMLDocument = LeftMenuDocument;
 
@@ -300,7 +301,7 @@ namespace SyleTo.Installation
 						break;
 				}
 			}
-			catch
+			catch(System.Threading.ThreadAbortException)
 			{
 			}
 		}
@@ -361,7 +362,7 @@ namespace SyleTo.Installation
 
 		/// <summary>
 		/// Looks up an enum member by exact, case-sensitive name. An unknown name throws, and the
-		/// caller's catch then abandons the page.
+		/// host then shows its error page.
 		/// </summary>
 		private object StringToEnum(Type t, string Value)
 		{
