@@ -1,11 +1,11 @@
 #!/usr/bin/env bash
 # Serves the demo site at http://127.0.0.1:PORT/WebForm.aspx until stopped, through nginx and
 # Mono's FastCGI server. Usage: ./start.sh [PORT] [SITE_FOLDER]
-# (defaults: 8080 and the 002_SyleToInstallation folder beside this script; build it first).
+# (defaults: 8080 and the SyleTo.Installation folder beside this script; build it first).
 set -eu
 here="$(cd "$(dirname "$0")" && pwd)"
 port="${1:-8080}"
-site="$(cd "${2:-$here/002_SyleToInstallation}" && pwd)"
+site="$(cd "${2:-$here/SyleTo.Installation}" && pwd)"
 run="$(mktemp -d)"
 trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM

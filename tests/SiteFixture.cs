@@ -6,7 +6,7 @@ using Xunit;
 namespace SyleTo.Tests;
 
 /// <summary>
-/// Serves a temporary copy of the built 002_SyleToInstallation with start.sh on a free
+/// Serves a temporary copy of the built SyleTo.Installation with start.sh on a free
 /// loopback port, so that a test may remove or change one of its files.
 /// </summary>
 public sealed class SiteFixture : IDisposable
@@ -20,7 +20,7 @@ public sealed class SiteFixture : IDisposable
         var root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "start.sh"))) root = Path.GetDirectoryName(root)!;
         Site = Path.Combine(Path.GetTempPath(), "syleto-site-" + Guid.NewGuid().ToString("N"));
-        Copy(Path.Combine(root, "002_SyleToInstallation"), Site);
+        Copy(Path.Combine(root, "SyleTo.Installation"), Site);
 
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
