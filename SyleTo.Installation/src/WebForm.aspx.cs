@@ -77,7 +77,7 @@ namespace SyleTo.Installation
 				myMenu.ImagesFolderURL = this.ImagesFolderURL;
 
 				string _Struct = "";
-				XmlDocument doc1 = new XmlDocument();
+				XmlDocument StructureDocument = new XmlDocument();
 
 				string[] Values;
 				string strLM = "";
@@ -140,9 +140,7 @@ namespace SyleTo.Installation
 				myMenu.ImagesFolderURL = this.ImagesFolderURL;
 				myMenu.ID = "a9";
 
-				string strLeftMenuItem = strLM;
-
-				switch(strLeftMenuItem)
+				switch(strLM)
 				{
 					case "contacts":
 						// Both contacts pages share one template and differ only in the
@@ -205,7 +203,7 @@ namespace SyleTo.Installation
 						TransEffectsListBox = "<select name=Trans size=1 onChange=\"window.location='?LM=Menu_Examples&MD=Menu_Exmpl_Transitions&TE='+document.frmTransition.Trans[document.frmTransition.Trans.selectedIndex].value\">";
 						for(int i = 0 ; i < Nodes.Count ; i++)
 						{
-							myTransEffect = Nodes.Item(i).Attributes.GetNamedItem("value").Value.ToString();
+							myTransEffect = Nodes.Item(i).Attributes.GetNamedItem("value").Value;
 							TransEffectsListBox += "<option value=\"" + myTransEffect + "\"";
 							// Compared in lowercase so the option matching TranEffect gets
 							// "selected".
@@ -214,8 +212,8 @@ namespace SyleTo.Installation
 								TransEffectsListBox += " selected";
 								// Wraps around, so after the last option, Zigzag, the next effect
 								// is Barn.
-								if(Nodes.Count == i+1) NextTransEffect = Nodes.Item(0).Attributes.GetNamedItem("value").Value.ToString();
-								else NextTransEffect = Nodes.Item(i+1).Attributes.GetNamedItem("value").Value.ToString();
+								if(Nodes.Count == i+1) NextTransEffect = Nodes.Item(0).Attributes.GetNamedItem("value").Value;
+								else NextTransEffect = Nodes.Item(i+1).Attributes.GetNamedItem("value").Value;
 							}
 
 							TransEffectsListBox += ">" + myTransEffect + "</option>";
@@ -261,9 +259,9 @@ namespace SyleTo.Installation
 							"<item title=\"Item 3\"/>" +
 							"</menu>";
 
-						doc1.LoadXml(_Struct);
+						StructureDocument.LoadXml(_Struct);
 
-						myMenu.StructureXMLDocument = doc1;
+						myMenu.StructureXMLDocument = StructureDocument;
 						
 						inc_MainData.Text = ReadFromTextFile(HttpContext.Current.Request.MapPath("./Includes/" + strLM + "_" + L + ".htm")).Replace("$Example$", myMenu.Render());
 

@@ -328,15 +328,13 @@ namespace SyleTo.WebControls
 
 		protected override void Render(HtmlTextWriter output) 
 		{
-			string s=GetOutput();
-			output.Write(s);
+			output.Write(GetOutput());
 		}
 
 
 		public string Render()
 		{
-			string s=GetOutput();
-			return s;
+			return GetOutput();
 		}
 
 		
@@ -978,7 +976,7 @@ namespace SyleTo.WebControls
 			string ADLL;
 			try
 			{
-				strPath=Path.GetDirectoryName((System.Reflection.Assembly.GetExecutingAssembly().CodeBase)).Substring(6);
+				strPath=Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).Substring(6);
 				if (Directory.Exists(strPath)) {_BinPath=strPath;return;}
 				// Tries the same path as a UNC share, for a CodeBase that pointed to a network
 				// location.
@@ -1237,7 +1235,6 @@ namespace SyleTo.WebControls
 	/// </summary>
 	private string GetCrcCode(string String)
 	{
-			string Sample;
 			int p, k;
 			ulong temp, cnt;
 			ulong[] CrcArray=new ulong[256];
@@ -1254,23 +1251,21 @@ namespace SyleTo.WebControls
 						{
 							temp = cnt & 0x8000;
 							cnt <<= 1;
-							if (temp!=0) cnt ^= (ulong)0x1021;
+							if (temp!=0) cnt ^= 0x1021;
 						}
 					// ulong shifts let bits move above bit 15, so the value is masked back to 16
 					// bits.
-					cnt &= (ulong)0xFFFF;
+					cnt &= 0xFFFF;
 					CrcArray[p]=cnt;
 				}
 
 			//Calculation the resulting code
-			cnt=(ulong)0xFFFF;
+			cnt=0xFFFF;
 			for (int i = 0; i < ByteArray.Length; i++)
 				cnt = CrcArray[(cnt>>8)&0xFF ^ ByteArray[i]] ^ (cnt<<8);
 			
-			temp=cnt;
-			temp &= (ulong)0xFFFF; 
-			Sample = temp.ToString("X");
-			return Sample;
+			cnt &= 0xFFFF;
+			return cnt.ToString("X");
 		}
 		
     	/// <summary>
